@@ -423,7 +423,7 @@ namespace ixvatro.autoupdate.logic
                         Process p = new Process();
                         p.StartInfo.CreateNoWindow = true;
                         p.StartInfo.UseShellExecute = true;
-                        p.StartInfo.FileName = "\"" + jreBin + "\"";
+                        p.StartInfo.FileName = jreBin;
                         p.StartInfo.Arguments = " -jar \"" + jreJar + "\"";
                         p.Start();
                     }
