@@ -133,7 +133,7 @@ namespace ixvatro.autoupdate.logic
         /// </summary>
         public static void DeleteEmptyParentFolder(string folderName)
         {
-            if (Directory.GetDirectories(folderName).Length == 0)
+            if (Directory.GetFileSystemEntries(folderName).Length == 0)
             {
                 // The parent is read before the delete because it cannot be resolved from a
                 // removed folder.
