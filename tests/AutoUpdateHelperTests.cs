@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using ixvatro.autoupdate.logic;
 using Xunit;
@@ -54,14 +55,17 @@ namespace updatelogic.Tests
         {
             _root.WriteIni("1.0", "http://127.0.0.1:1/");
             string log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log", DateTime.Now.ToString("yyyyMMdd") + ".log");
-            int before = File.Exists(log) ? File.ReadAllLines(log).Length : 0;
+            int before = File.Exists(log) ? ManifestLines(log) : 0;
 
             Assert.False(_root.Init().CheckUpdate());
             Assert.False(_root.Init().CheckUpdate());
 
-            string[] lines = File.ReadAllLines(log);
-            Assert.True(lines.Length >= before + 2);
-            Assert.Contains(MyConstants.ManifestFile, lines[lines.Length - 1]);
+            Assert.Equal(before + 2, ManifestLines(log));
+        }
+
+        private static int ManifestLines(string log)
+        {
+            return File.ReadAllLines(log).Count(l => l.Contains(MyConstants.ManifestFile));
         }
 
         [Fact]
