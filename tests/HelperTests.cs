@@ -53,6 +53,8 @@ namespace updatelogic.Tests
         [Fact]
         public void CheckForOtherAppIsFalseForTheFirstCallerOnly()
         {
+            //与升级程序一样在没有同步上下文时调用：xunit 的上下文会一直等待后台线程结束
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             string name = Guid.NewGuid().ToString("N");
             Assert.False(SingleInstanceApp.CheckForOtherApp(name));
             Assert.True(SingleInstanceApp.CheckForOtherApp(name));
