@@ -41,7 +41,7 @@ namespace updatelogic.Tests
             _listener.Prefixes.Add(Uri);
             _listener.Start();
             WriteIni("1.0", "");
-            new Thread(Serve) { IsBackground = true }.Start();
+            _listener.BeginGetContext(Serve, null);
         }
 
         public string Ini
@@ -85,25 +85,24 @@ namespace updatelogic.Tests
             return File.ReadAllText(file).Trim();
         }
 
-        private void Serve()
+        //Mono 的 GetContext 在 Close 后不返回，留下的线程会在卸载 AppDomain 时使测试进程崩溃，所以用异步回调
+        private void Serve(IAsyncResult result)
         {
-            while (_listener.IsListening)
+            try
             {
-                try
+                HttpListenerContext context = _listener.EndGetContext(result);
+                _listener.BeginGetContext(Serve, null);
+                string file = Path.Combine(ServerFolder, context.Request.Url.AbsolutePath.TrimStart('/'));
+                context.Response.StatusCode = File.Exists(file) ? 200 : 404;
+                if (File.Exists(file))
                 {
-                    HttpListenerContext context = _listener.GetContext();
-                    string file = Path.Combine(ServerFolder, context.Request.Url.AbsolutePath.TrimStart('/'));
-                    context.Response.StatusCode = File.Exists(file) ? 200 : 404;
-                    if (File.Exists(file))
-                    {
-                        byte[] data = File.ReadAllBytes(file);
-                        context.Response.OutputStream.Write(data, 0, data.Length);
-                    }
-                    context.Response.Close();
+                    byte[] data = File.ReadAllBytes(file);
+                    context.Response.OutputStream.Write(data, 0, data.Length);
                 }
-                catch (Exception)
-                {
-                }
+                context.Response.Close();
+            }
+            catch (Exception)
+            {
             }
         }
 
