@@ -101,7 +101,7 @@ namespace updatelogic.Tests
             helper.DownLoadPackage();
 
             string newFolder = Path.Combine(_root.Root, "App.2.0");
-            Assert.Equal(Path.Combine(newFolder, MyConstants.UpdateSelfFile) + " " + Path.Combine(_root.Root, MyConstants.UpdateSelfFile) + " " + MyConstants.LauncherProcessName,
+            Assert.Equal(Path.Combine(newFolder, MyConstants.UpdateSelfFile) + "\n" + Path.Combine(_root.Root, MyConstants.UpdateSelfFile) + "\n" + MyConstants.LauncherProcessName,
                 _root.WaitArgs(Path.Combine(_root.Root, "update.exe")));
             Assert.Equal("-jar " + Path.Combine(newFolder, "oatos-client.jar"), _root.WaitArgs(_root.Launcher));
             Assert.Equal("exe2", File.ReadAllText(Path.Combine(newFolder, "testclient.exe")));
@@ -110,20 +110,31 @@ namespace updatelogic.Tests
         }
 
         [Fact]
-        public void DownLoadPackageWithABadSignatureStartsTheCurrentVersion()
+        public void DownLoadPackageWithABadSignatureOrAnUnreadablePackageStartsTheCurrentVersion()
         {
             UpdateInfo info = _root.Publish(NewVersionFolder(), "2.0", "1.0", false);
-            info.Package.Signature = "00";
-            File.WriteAllText(Path.Combine(_root.ServerFolder, MyConstants.ManifestFile), XmlSerializerUtil.XmlSerialize(info));
-            AutoUpdateHelper helper = _root.Init();
-            Assert.True(helper.CheckUpdate());
+            string package = Path.Combine(_root.ServerFolder, info.Package.Name);
+            //签名不符；签名相符但解压失败
+            foreach (bool unreadable in new[] { false, true })
+            {
+                if (unreadable)
+                {
+                    File.WriteAllText(package, "not a zip");
+                }
+                info.Package.Signature = unreadable ? FileHelper.GetMD5(package) : "00";
+                File.WriteAllText(Path.Combine(_root.ServerFolder, MyConstants.ManifestFile), XmlSerializerUtil.XmlSerialize(info));
+                File.Delete(_root.Launcher + ".args");
+                _root.Exited.Reset();
+                AutoUpdateHelper helper = _root.Init();
+                Assert.True(helper.CheckUpdate());
 
-            helper.DownLoadPackage();
+                helper.DownLoadPackage();
 
-            Assert.True(_root.Exited.WaitOne(20000));
-            Assert.Equal("-jar " + Path.Combine(_root.Root, "App.1.0", "oatos-client.jar"), _root.WaitArgs(_root.Launcher));
-            Assert.False(Directory.Exists(Path.Combine(_root.Root, "App.2.0")));
-            Assert.Contains("Version=1.0\r\n", File.ReadAllText(_root.Ini));
+                Assert.True(_root.Exited.WaitOne(20000));
+                Assert.Equal("-jar " + Path.Combine(_root.Root, "App.1.0", "oatos-client.jar"), _root.WaitArgs(_root.Launcher));
+                Assert.False(Directory.Exists(Path.Combine(_root.Root, "App.2.0")));
+                Assert.Contains("Version=1.0\r\n", File.ReadAllText(_root.Ini));
+            }
         }
 
         [Fact]
@@ -150,7 +161,7 @@ namespace updatelogic.Tests
         {
             _root.Init().UpdateSelf("new.dll");
 
-            Assert.Equal(Path.Combine(_root.Root, "new.dll") + " " + Path.Combine(_root.Root, MyConstants.UpdateSelfFile) + " " + MyConstants.LauncherProcessName,
+            Assert.Equal(Path.Combine(_root.Root, "new.dll") + "\n" + Path.Combine(_root.Root, MyConstants.UpdateSelfFile) + "\n" + MyConstants.LauncherProcessName,
                 _root.WaitArgs(Path.Combine(_root.Root, "update.exe")));
         }
     }

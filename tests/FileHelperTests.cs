@@ -64,7 +64,7 @@ namespace updatelogic.Tests
         }
 
         [Fact]
-        public void CopyFolderCopiesSubfoldersAndOverwrites()
+        public void CopyFolderCopiesSubfoldersAndOverwritesOnlyWhenAsked()
         {
             string target = Path.Combine(_dir, "target");
             Directory.CreateDirectory(target);
@@ -72,8 +72,12 @@ namespace updatelogic.Tests
 
             FileHelper.CopyFolder(Path.Combine(_dir, "src"), target);
 
-            Assert.Equal("a", File.ReadAllText(Path.Combine(target, "a.txt")));
+            Assert.Equal("old", File.ReadAllText(Path.Combine(target, "a.txt")));
             Assert.Equal("b", File.ReadAllText(Path.Combine(target, "sub", "b.txt")));
+
+            FileHelper.CopyFolder(Path.Combine(_dir, "src"), target, true);
+
+            Assert.Equal("a", File.ReadAllText(Path.Combine(target, "a.txt")));
         }
 
         [Fact]

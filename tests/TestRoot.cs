@@ -12,7 +12,7 @@ namespace updatelogic.Tests
     /// </summary>
     public class TestRoot : IAutoUpdateUI, IDisposable
     {
-        public readonly string Root = Path.Combine(Path.GetTempPath(), "updatelogic." + Guid.NewGuid().ToString("N"));
+        public readonly string Root = Path.Combine(Path.GetTempPath(), "updatelogic " + Guid.NewGuid().ToString("N"));
         public readonly string ServerFolder;
         public readonly string Uri;
         public readonly string Launcher;

@@ -201,6 +201,7 @@ namespace ixvatro.autoupdate.logic
             catch (Exception ex)
             {
                 LogHelper.WriteLog(LogType.Error,"下载文件: " + _updateInfo.Package.Name + "时出现以下异常" + Environment.NewLine + ex.Message); 
+                StartMainApp();
             }
         }
 
@@ -298,6 +299,7 @@ namespace ixvatro.autoupdate.logic
             catch (Exception ex)
             {
                 LogHelper.WriteLog(LogType.Error,"下载文件: " + _updateInfo.Package.Name + "时出现以下异常" + Environment.NewLine + ex.Message); 
+                StartMainApp();
             }
         }
 
@@ -490,10 +492,10 @@ namespace ixvatro.autoupdate.logic
                 update.StartInfo.UseShellExecute = false;
                 update.StartInfo.FileName = Path.Combine(_rootFolder, MyConstants.UpdateBlockExe);
 
-                update.StartInfo.Arguments = Path.Combine(_rootFolder, newVersionFileName) +
-                                             " " +
+                update.StartInfo.Arguments = "\"" + Path.Combine(_rootFolder, newVersionFileName) +
+                                             "\" \"" +
                                               Path.Combine(_rootFolder, MyConstants.UpdateSelfFile) +
-                                              " " +
+                                              "\" " +
                                               MyConstants.LauncherProcessName;
 
                 update.StartInfo.CreateNoWindow = true;

@@ -89,7 +89,8 @@ namespace ixvatro.autoupdate.logic
             foreach (string file in Directory.GetFiles(srcFolder))
             {
                 string dest = Path.Combine(targetFolder, Path.GetFileName(file));
-                File.Copy(file, dest, true);
+                if (overwrite || !File.Exists(dest))
+                    File.Copy(file, dest, true);
             }
         }
 
@@ -133,7 +134,8 @@ namespace ixvatro.autoupdate.logic
         /// </summary>
         public static void DeleteEmptyParentFolder(string folderName)
         {
-            if (Directory.GetFileSystemEntries(folderName).Length == 0)
+            //根目录没有上级，不删除
+            if (Directory.GetParent(folderName) != null && Directory.GetFileSystemEntries(folderName).Length == 0)
             {
                 // The parent is read before the delete because it cannot be resolved from a
                 // removed folder.

@@ -16,22 +16,24 @@ namespace ixvatro.autoupdate.logic
             bool available = false;
             try
             {
-                Ping pingSender = new Ping();
-                PingOptions options = new PingOptions();
-
-                // Use the default Ttl value which is 128,
-                // but change the fragmentation behavior.
-                options.DontFragment = true;
-
-                // Create a buffer of 32 bytes of data to be transmitted.
-                string data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
-                byte[] buffer = Encoding.ASCII.GetBytes(data);
-                int timeout = 1000;
-                // Timeout is in milliseconds, so the wait is one second.
-                PingReply reply = pingSender.Send(serverIP, timeout, buffer, options);
-                if (reply.Status == IPStatus.Success)
+                using (Ping pingSender = new Ping())
                 {
-                    available = true;
+                    PingOptions options = new PingOptions();
+
+                    // Use the default Ttl value which is 128,
+                    // but change the fragmentation behavior.
+                    options.DontFragment = true;
+
+                    // Create a buffer of 32 bytes of data to be transmitted.
+                    string data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
+                    byte[] buffer = Encoding.ASCII.GetBytes(data);
+                    int timeout = 1000;
+                    // Timeout is in milliseconds, so the wait is one second.
+                    PingReply reply = pingSender.Send(serverIP, timeout, buffer, options);
+                    if (reply.Status == IPStatus.Success)
+                    {
+                        available = true;
+                    }
                 }
             }
             catch (Exception)
