@@ -78,7 +78,7 @@ namespace ixvatro.autoupdate.logic
         //取得新版本，并核对
         public bool CheckUpdate()
         {
-            bool flag = false;
+            bool needUpdate = false;
 
             try
             {
@@ -103,7 +103,7 @@ namespace ixvatro.autoupdate.logic
                     //可执行文件不存在,必须升级
                     if (!_executerExists)
                     {
-                        flag = true;
+                        needUpdate = true;
                     }
                     else
                     {
@@ -112,7 +112,7 @@ namespace ixvatro.autoupdate.logic
                         Version serverVer = ConvertToVersion(_updateInfo.Version);
 
                         //核对新版本
-                        flag = serverVer > currentVer;
+                        needUpdate = serverVer > currentVer;
                     }
 
                     File.Delete(localFile);
@@ -123,12 +123,12 @@ namespace ixvatro.autoupdate.logic
                 LogHelper.WriteLog(LogType.Error,"系统升级错误" + Environment.NewLine + ex.Message);
             }
 
-            if (flag)
+            if (needUpdate)
             {
                 _updateForm.ShowMessage("服务器上有新版本!");
             }
 
-            return flag;
+            return needUpdate;
         }
 
         private void DownLoadManifestFile(Uri uri, string name)
@@ -167,8 +167,7 @@ namespace ixvatro.autoupdate.logic
         //把类似 12.23.23.23 到Version对象
         private Version ConvertToVersion(string ver)
         {
-            Version _ver = new Version(ver);
-            return _ver;
+            return new Version(ver);
         }
 
         //下载新文件
@@ -240,7 +239,7 @@ namespace ixvatro.autoupdate.logic
                     string appFolder = _appFolder + MyConstants.SplitChar + UpdateInfo.Version;
                     string newFolder = Path.Combine(_rootFolder, appFolder);
 
-                    string tempFolder = _tempPackage.Replace(MyConstants.SplitChar + MyConstants.PackageExtName, ""); ;
+                    string tempFolder = _tempPackage.Replace(MyConstants.SplitChar + MyConstants.PackageExtName, "");
                     FileHelper.UnZipDir(_tempPackage, tempFolder);
 
                     //UpdateBlock & AutoUpdate
@@ -370,9 +369,9 @@ namespace ixvatro.autoupdate.logic
         private void KillAppExe(string processName)
         {
             string name = processName.Replace(".exe", "").Trim();
-            Process[] updateBlocks = Process.GetProcessesByName(name);
+            Process[] processes = Process.GetProcessesByName(name);
             //关掉原主程序，前提此App不在其所在目录下执行，否则升级结束后，升级快找不到此文件主程序
-            foreach (Process process in updateBlocks)
+            foreach (Process process in processes)
             {
                 try
                 {
