@@ -40,7 +40,7 @@ namespace ixvatro.autoupdate.logic
             else
             {
                 // Below 1024 KB the value is printed as a whole number, e.g. 512 gives "512 Kb".
-                formatSize = string.Format("{0} Kb", (Int64)fileSizeKB);
+                formatSize = string.Format("{0} Kb", fileSizeKB);
             }
 
             // Zero is shown as "1 Kb" so an empty file never reads as zero size.

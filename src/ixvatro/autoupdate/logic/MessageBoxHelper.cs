@@ -10,9 +10,7 @@ namespace ixvatro.autoupdate.logic
         /// </summary>
         public static DialogResult GetUserResponse(string message, string title, MessageBoxButtons buttons = MessageBoxButtons.YesNo, MessageBoxIcon icon = MessageBoxIcon.Question, MessageBoxDefaultButton defaultButton = MessageBoxDefaultButton.Button1)
         {
-            DialogResult result = DialogResult.No;
-            result = MessageBox.Show(message, title, buttons, icon, defaultButton);
-            return result;
+            return MessageBox.Show(message, title, buttons, icon, defaultButton);
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 namespace ixvatro.autoupdate.logic
 {
-    using System;
     using System.IO;
     using System.Text;
     using System.Xml.Serialization;
@@ -24,8 +23,7 @@ namespace ixvatro.autoupdate.logic
         /// </summary>
         public static string XmlSerialize(object item)
         {
-            Type typeFromHandle = item.GetType();
-            XmlSerializer serializer = new XmlSerializer(typeFromHandle);
+            XmlSerializer serializer = new XmlSerializer(item.GetType());
             StringBuilder sb = new StringBuilder();
             using (StringWriter writer = new StringWriter(sb))
             {
@@ -43,8 +41,7 @@ namespace ixvatro.autoupdate.logic
             XmlSerializer serializer = new XmlSerializer(typeof(T));
             using (TextReader reader = new StringReader(xmlData))
             {
-                T local = (T)serializer.Deserialize(reader);
-                return local;
+                return (T)serializer.Deserialize(reader);
             }
         }
     }
